@@ -2,6 +2,7 @@ using Phidgets;
 using Phidgets.Events;
 using Quobject.SocketIoClientDotNet.Client;
 using System;
+using System.Configuration;
 using System.Globalization;
 using System.IO;
 using System.Media;
@@ -44,7 +45,7 @@ namespace LDServer
             Timer.Interval = new TimeSpan(0, 0, 1); // Updates every second
             Timer.Start();
 
-            socket = IO.Socket("http://203.0.113.10:1337");
+            socket = IO.Socket(ConfigurationManager.AppSettings["ServerUrl"]);
 
             socket.On(Socket.EVENT_CONNECT, () => {
                 socket.Emit("hi", "testing");
