@@ -102,10 +102,8 @@ namespace LDServer
             socket.On("alarmOn", data =>
             {
                 Console.WriteLine("Alarm turned on remotely.");
-                playAlarm();
-                // The flag is set after playback starts, so a button press in between plays the
-                // recording instead of stopping the alarm.
                 alarmOn = true;
+                playAlarm();
                 ik.outputs[0] = true;
             });
         }
@@ -114,11 +112,10 @@ namespace LDServer
         {
             this.Dispatcher.Invoke((Action)(() => {
                 Console.WriteLine("IK attached");
-                // The Detach and Error handlers are attached here and removed again in ik_Detach.
+                // The Detach, Error and InputChange handlers are attached here and removed again in
+                // ik_Detach.
                 ik.Detach += new DetachEventHandler(ik_Detach);
                 ik.Error += new Phidgets.Events.ErrorEventHandler(ik_Error);
-
-                // This handler is never removed, so each fresh attach adds another subscription.
                 ik.InputChange += new InputChangeEventHandler(ik_InputChange);
             }));
         }
@@ -135,6 +132,7 @@ namespace LDServer
             this.Dispatcher.Invoke((Action)(() => {
                 ik.Detach -= new DetachEventHandler(ik_Detach);
                 ik.Error -= new Phidgets.Events.ErrorEventHandler(ik_Error);
+                ik.InputChange -= new InputChangeEventHandler(ik_InputChange);
                 Console.WriteLine("IK detached");
             }));
         }
@@ -154,6 +152,7 @@ namespace LDServer
                     alarmOn = false;
                     ik.outputs[0] = false;
                     alarmPlayer.Stop();
+                    socket.Emit("alarmOff", "");
                 }
                 else
                 {
@@ -192,8 +191,7 @@ namespace LDServer
         {
             // The dispatcher timer ticks on the UI thread, so there is no need to call a dispatcher.
             DateTime dateTime = DateTime.Now;
-            // "hh" is a 12-hour clock with no AM/PM, so 14:05 shows as 02:05.
-            lblClock.Content = dateTime.ToString("hh:mm", CultureInfo.InvariantCulture);
+            lblClock.Content = dateTime.ToString("HH:mm", CultureInfo.InvariantCulture);
         }
     }
 }
