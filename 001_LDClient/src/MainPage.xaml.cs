@@ -13,9 +13,11 @@ using Windows.Storage.Pickers;
 using Windows.Storage.Streams;
 using Windows.Storage;
 using Windows.UI.ApplicationSettings;
+using Windows.UI.Core;
 using Windows.UI.Popups;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
+using Windows.UI.Xaml.Input;
 using Windows.UI.Xaml.Navigation;
 using Windows.UI.Xaml.Media.Imaging;
 using Quobject.SocketIoClientDotNet.Client;
@@ -39,12 +41,15 @@ namespace LDClient
         public MainPage()
         {
             this.InitializeComponent();
+            // The button marks PointerReleased handled, so only a handler that asks for handled
+            // events hears the release that ends a recording.
+            btnRecord.AddHandler(PointerReleasedEvent, new PointerEventHandler(btnRecord_PointerReleased), true);
 
             InitializeAudioRecording();
 
             this.NavigationCacheMode = NavigationCacheMode.Required;
 
-            socket = IO.Socket("http://203.0.113.10:1337");
+            socket = IO.Socket((string)Application.Current.Resources["ServerUrl"]);
             
             socket.On(Socket.EVENT_CONNECT, () =>
             {
@@ -53,7 +58,10 @@ namespace LDClient
             });
             socket.On("alarmOff", (data) =>
             {
-                txtDebugStatus.Text = "Alarm turned off remotely"; 
+                Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
+                {
+                    txtDebugStatus.Text = "Alarm turned off remotely"; 
+                });
             });
 
 
