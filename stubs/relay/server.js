@@ -11,8 +11,8 @@ const forwards = {
 };
 
 const port = Number(process.env.PORT) || 1337;
-// allowEIO3: the display's SocketIoClientDotNet speaks Engine.IO 3. Photos and voice messages
-// travel as base64 strings of several MB.
+// allowEIO3: SocketIoClientDotNet, in the display and the phone app, speaks Engine.IO 3.
+// Photos and voice messages travel as base64 strings of several MB.
 const io = new Server(port, { allowEIO3: true, maxHttpBufferSize: 1e8 });
 
 io.on('connection', (socket) => {
