@@ -75,23 +75,30 @@ namespace LDClient
 
         private async void InitializeAudioRecording()
         {
-            Debug.WriteLine("Initializing audio recording settings...");
+            try
+            {
+                Debug.WriteLine("Initializing audio recording settings...");
 
-            _mediaCaptureManager = new MediaCapture();
+                _mediaCaptureManager = new MediaCapture();
 
-            // Initialize media capture
-            MediaCaptureInitializationSettings settings = new MediaCaptureInitializationSettings();
-            settings.StreamingCaptureMode = StreamingCaptureMode.Audio;
-            settings.MediaCategory = MediaCategory.Other;
-            settings.AudioProcessing = (_rawAudioSupported && _userRequestedRaw ? AudioProcessing.Raw : AudioProcessing.Default);
+                // Initialize media capture
+                MediaCaptureInitializationSettings settings = new MediaCaptureInitializationSettings();
+                settings.StreamingCaptureMode = StreamingCaptureMode.Audio;
+                settings.MediaCategory = MediaCategory.Other;
+                settings.AudioProcessing = (_rawAudioSupported && _userRequestedRaw ? AudioProcessing.Raw : AudioProcessing.Default);
             
-            await _mediaCaptureManager.InitializeAsync(settings);
-            Debug.WriteLine("Device initialised successfully");
-            // Whenever the recording limitation is reached, or something goes wrong, 
-            // raise a delegate on the UI thread
-            _mediaCaptureManager.RecordLimitationExceeded += RecordLimitationExceeded;
-            _mediaCaptureManager.Failed += Failed;
-
+                await _mediaCaptureManager.InitializeAsync(settings);
+                Debug.WriteLine("Device initialised successfully");
+                // Whenever the recording limitation is reached, or something goes wrong, 
+                // raise a delegate on the UI thread
+                _mediaCaptureManager.RecordLimitationExceeded += RecordLimitationExceeded;
+                _mediaCaptureManager.Failed += Failed;
+            }
+            catch (Exception ex)
+            {
+                // No microphone, or access to it denied: Record then fails and says so.
+                Debug.WriteLine("Failed to initialise audio recording: " + ex.Message);
+            }
         }
 
         private void Failed(MediaCapture sender, MediaCaptureFailedEventArgs errorEventArgs)
