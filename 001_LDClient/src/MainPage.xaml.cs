@@ -194,6 +194,8 @@ namespace LDClient
                 fileOpenPicker.ViewMode = PickerViewMode.Thumbnail;
                 fileOpenPicker.SuggestedStartLocation = PickerLocationId.PicturesLibrary;
 
+                // A cancelled pick leaves the handler subscribed; drop it so it is never added twice.
+                this.view.Activated -= viewActivated;
                 this.view.Activated += viewActivated;
                 fileOpenPicker.PickSingleFileAndContinue();
 
