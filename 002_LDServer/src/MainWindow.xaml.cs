@@ -40,7 +40,7 @@ namespace LDServer
             ik.Attach += new AttachEventHandler(ik_Attach);
             ik.open();
 
-            Timer.Tick += new EventHandler(Timer_Click); // When timer ticks, update clock
+            Timer.Tick += new EventHandler(Timer_Tick); // When timer ticks, update clock
             // One-second ticks keep the minute shown at most about a second late.
             Timer.Interval = new TimeSpan(0, 0, 1); // Updates every second
             Timer.Start();
@@ -110,31 +110,31 @@ namespace LDServer
 
         private void ik_Attach(object sender, AttachEventArgs e)
         {
-            this.Dispatcher.Invoke((Action)(() => {
+            this.Dispatcher.Invoke(() => {
                 Console.WriteLine("IK attached");
                 // The Detach, Error and InputChange handlers are attached here and removed again in
                 // ik_Detach.
                 ik.Detach += new DetachEventHandler(ik_Detach);
                 ik.Error += new Phidgets.Events.ErrorEventHandler(ik_Error);
                 ik.InputChange += new InputChangeEventHandler(ik_InputChange);
-            }));
+            });
         }
 
         private void ik_Error(object sender, Phidgets.Events.ErrorEventArgs e)
         {
-            this.Dispatcher.Invoke(new Action(() => {
+            this.Dispatcher.Invoke(() => {
                 Console.WriteLine("IK Error: " + e.Description);
-            }));
+            });
         }
 
         private void ik_Detach(object sender, DetachEventArgs e)
         {
-            this.Dispatcher.Invoke((Action)(() => {
+            this.Dispatcher.Invoke(() => {
                 ik.Detach -= new DetachEventHandler(ik_Detach);
                 ik.Error -= new Phidgets.Events.ErrorEventHandler(ik_Error);
                 ik.InputChange -= new InputChangeEventHandler(ik_InputChange);
                 Console.WriteLine("IK detached");
-            }));
+            });
         }
 
         private void ik_InputChange(object sender, InputChangeEventArgs e)
@@ -187,11 +187,10 @@ namespace LDServer
             catch (Exception e) { Console.WriteLine("Failed to play alarm: " + e.Message); }
         }
 
-        private void Timer_Click(object sender, EventArgs e)  // Updates the clock.
+        private void Timer_Tick(object sender, EventArgs e)  // Updates the clock.
         {
             // The dispatcher timer ticks on the UI thread, so there is no need to call a dispatcher.
-            DateTime dateTime = DateTime.Now;
-            lblClock.Content = dateTime.ToString("HH:mm", CultureInfo.InvariantCulture);
+            lblClock.Content = DateTime.Now.ToString("HH:mm", CultureInfo.InvariantCulture);
         }
     }
 }
