@@ -125,7 +125,7 @@ namespace LDClient
                 await myRecordingStream.FlushAsync();
                 myRecordingStream.Seek(0);
 
-                byte[] buffer = new byte[(int)myRecordingStream.Size];
+                byte[] buffer = new byte[myRecordingStream.Size];
                 await myRecordingStream.ReadAsync(buffer.AsBuffer(), (uint)myRecordingStream.Size, InputStreamOptions.None);
 
                 socket.Emit("voiceMessage", Convert.ToBase64String(buffer));
@@ -209,11 +209,11 @@ namespace LDClient
 
         }
 
-        private async void viewActivated(CoreApplicationView sender, IActivatedEventArgs args1)
+        private async void viewActivated(CoreApplicationView sender, IActivatedEventArgs activatedArgs)
         {
             try
             {
-                FileOpenPickerContinuationEventArgs args = args1 as FileOpenPickerContinuationEventArgs;
+                FileOpenPickerContinuationEventArgs args = activatedArgs as FileOpenPickerContinuationEventArgs;
 
                 if (args != null && args.Files.Count > 0)
                 {
@@ -221,21 +221,16 @@ namespace LDClient
 
                     this.view.Activated -= this.viewActivated;
 
-                    Uri myUri = new Uri(photoPath, UriKind.Absolute);
-
                     StorageFile myFile = await StorageFile.GetFileFromPathAsync(photoPath);
 
                     byte[] fileBytes = new byte[0];
-                    var sampleFile = myFile;
+                    using (IRandomAccessStream stream = await myFile.OpenAsync(FileAccessMode.Read))
                     {
-                        using (IRandomAccessStream stream = await sampleFile.OpenAsync(FileAccessMode.Read))
-                        {
-                            var reader = new DataReader(stream.GetInputStreamAt(0));
-                            fileBytes = new byte[stream.Size];
-                            await reader.LoadAsync((uint)stream.Size);
-                            reader.ReadBytes(fileBytes);
+                        var reader = new DataReader(stream.GetInputStreamAt(0));
+                        fileBytes = new byte[stream.Size];
+                        await reader.LoadAsync((uint)stream.Size);
+                        reader.ReadBytes(fileBytes);
 
-                        }
                     }
 
                     socket.Emit("updatePhoto", Convert.ToBase64String(fileBytes));
@@ -243,9 +238,9 @@ namespace LDClient
                     
                 }
             }
-            catch (Exception eex) {
-                Debug.WriteLine("Error trying to update photo: " + eex.Message);
-                txtDebugStatus.Text = "Error trying to update photo: " + eex.Message;
+            catch (Exception ex) {
+                Debug.WriteLine("Error trying to update photo: " + ex.Message);
+                txtDebugStatus.Text = "Error trying to update photo: " + ex.Message;
                 
             }
 
